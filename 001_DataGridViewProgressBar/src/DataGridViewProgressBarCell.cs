@@ -208,7 +208,7 @@ namespace DataGridViewProgressBar
             {
                 using (SolidBrush brush = new SolidBrush(cellStyle.ForeColor))
                 {
-                    g.DrawString(formattedValue.ToString() + "%", cellStyle.Font,
+                    g.DrawString(formattedValue.ToString(), cellStyle.Font,
                         brush, valuePoint);
                 }
             }

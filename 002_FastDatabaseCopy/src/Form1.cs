@@ -543,7 +543,7 @@ namespace FastDatabaseCopy
                     // SqlRowsCopied fires after every 1000 rows.
                     cpy.NotifyAfter = 1000;
 
-                    // This is the next percentage to announce at Basic level, in steps of 10.
+                    // This is the next percentage to announce at Summary level, in steps of 10.
                     int percentComplete = 10;
                     int tableCounter = 0;
 
@@ -579,7 +579,7 @@ namespace FastDatabaseCopy
                         // At most one step is logged per table, so with few tables the shown
                         // percentage trails the real one. Example with 4 tables: after table 1, 25
                         // >= 10 logs "10%"; after table 2, 50 >= 20 logs "20%".
-                        if ((_settings.Loglevel == Logging.LogLevel.Basic) && ((tableCounter*100)/tableDefinitions.Count >= percentComplete))
+                        if ((_settings.Loglevel == Logging.LogLevel.Summary) && ((tableCounter*100)/tableDefinitions.Count >= percentComplete))
                         {
                             LogBoth(String.Format("{0}% complete.", percentComplete));
                             percentComplete += 10;
@@ -591,7 +591,7 @@ namespace FastDatabaseCopy
                     // percentComplete is one step above the last value logged. The closing line is
                     // written only when that is 90 or less, e.g. 50 after 4 tables, or 10 when
                     // there were no tables.
-                    if ((_settings.Loglevel == Logging.LogLevel.Basic) && (percentComplete <= 90)) LogBoth("100% complete.");
+                    if ((_settings.Loglevel == Logging.LogLevel.Summary) && (percentComplete <= 90)) LogBoth("100% complete.");
                     _log.Nesting--;
                     LogBoth(String.Format(Properties.Resources.MSG_SUCCEEDED, "Copying data"));
                 }

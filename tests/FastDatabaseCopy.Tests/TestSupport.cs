@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+// The WinForms jobs share one display and Properties.Settings.Default, so tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FastDatabaseCopy.Tests
+{
+    /// <summary>
+    /// Answers the modal dialogs that a job opens, in order (Cancel once the answers run out), and
+    /// keeps their texts.
+    /// </summary>
+    internal sealed class Dialogs : IDisposable
+    {
+        private readonly Timer _timer = new Timer { Interval = 100 };
+        private readonly Queue<DialogResult> _answers;
+        public readonly List<string> Texts = new List<string>();
+
+        public Dialogs(params DialogResult[] answers)
+        {
+            _answers = new Queue<DialogResult>(answers);
+            _timer.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
+                    Texts.Add((string)text ?? form.Text);
+                    form.DialogResult = _answers.Count > 0 ? _answers.Dequeue() : DialogResult.Cancel;
+                }
+            };
+            _timer.Start();
+        }
+
+        public void Dispose()
+        {
+            _timer.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Reaches Form1's private members, as its own event handlers do.
+    /// </summary>
+    internal static class Private
+    {
+        private const BindingFlags Flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            var info = target.GetType().GetMethods(Flags).Single(m => m.Name == method && m.GetParameters().Length == args.Length);
+            try
+            {
+                var result = info.Invoke(target, args);
+                return info.GetParameters().Any(p => p.IsOut) ? args : result;
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            var info = target.GetType().GetField(field, Flags);
+            return (T)(info != null ? info.GetValue(target) : target.GetType().GetProperty(field, Flags).GetValue(target));
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, Flags).SetValue(target, value);
+        }
+    }
+}
