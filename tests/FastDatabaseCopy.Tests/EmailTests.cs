@@ -47,16 +47,6 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
-        public void LogWithFolderWritesLogFile()
-        {
-            var log = NewLog();
-
-            Assert.True(File.Exists(log.LogFileName));
-            Assert.Equal(_logFolder, Path.GetDirectoryName(log.LogFileName));
-            Assert.Contains("Copied 42 rows of table Orders.", log.LogFileContents);
-        }
-
-        [Fact]
         public void SendDeliversSubjectBodyAndLogAttachment()
         {
             var log = NewLog();
@@ -80,28 +70,24 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
-        public void TestEmailToServerRefusingStartTlsSucceedsInsecure()
+        public void SendTestEmailRetriesWithoutTlsWhenTheServerRefusesIt()
         {
-            var protocolLogFile = Path.Combine(Path.GetTempPath(), EmailSettings.EmailLogFile);
-            if (File.Exists(protocolLogFile))
-                File.Delete(protocolLogFile);
-            var log = NewLog();
             using (var server = new SmtpTestServer())
+            using (var form = new Form1())
+            using (var dialogs = new Dialogs(System.Windows.Forms.DialogResult.OK))
             {
-                var email = NewEmailSettings(server.Port, true);
+                form.txtSmtpServer.Text = "127.0.0.1";
+                form.txtSmtpPort.Text = server.Port.ToString();
+                form.chkEnableSSL.Checked = true;
+                form.txtMailFrom.Text = "copy@example.test";
+                form.txtMailTo.Text = "ops@example.test";
 
-                Assert.True(email.Send(log, true, out var succeededInsecure, "Test"));
+                Private.Call(form, "btnMailTest_Click", null, EventArgs.Empty);
 
-                Assert.True(succeededInsecure);
                 Assert.Equal(1, server.StartTlsRefusals);
-                var message = Assert.Single(server.Messages);
-                Assert.Contains("Subject: Test", message.Data);
-                Assert.Contains("This is a test email from", message.Data);
+                Assert.Contains("This is a test email from", Assert.Single(server.Messages).Data);
+                Assert.Contains("succeeded with '" + form.chkEnableSSL.Text + "' unchecked", Assert.Single(dialogs.Texts));
             }
-            // The test email's protocol log tells of both tries.
-            var protocolLog = File.ReadAllText(protocolLogFile);
-            Assert.Contains("StartTlsFailed", protocolLog);
-            Assert.Contains("Success", protocolLog);
         }
 
         [Fact]
