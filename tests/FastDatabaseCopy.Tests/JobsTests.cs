@@ -86,6 +86,25 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
+        public void PrintSendsTheLogToTheDefaultPrinter()
+        {
+            // .ci/run makes a PDF printer the default; it writes each job to ~/PDF.
+            var output = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PDF");
+            var before = Directory.Exists(output) ? Directory.GetFiles(output).Length : 0;
+            using (var form = FormWith())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                Private.Call(form, "btnPrint_Click", null, EventArgs.Empty);
+                Assert.StartsWith(Properties.Resources.ERROR_NOTHING_TO_PRINT.Split('.')[0], Assert.Single(dialogs.Texts));
+
+                form.txtLog.Text = string.Join(Environment.NewLine, Enumerable.Range(1, 120).Select(i => "Log line " + i));
+                Private.Call(form, "btnPrint_Click", null, EventArgs.Empty);
+            }
+            for (int i = 0; i < 100 && (Directory.Exists(output) ? Directory.GetFiles(output).Length : 0) == before; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(before + 1, Directory.GetFiles(output).Length);
+        }
+
+        [Fact]
         public void AboutBoxShowsTheBuildOfThisAssembly()
         {
             using (var about = new AboutBox())
