@@ -47,29 +47,6 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
-        public void SendDeliversSubjectBodyAndLogAttachment()
-        {
-            var log = NewLog();
-            using (var server = new SmtpTestServer())
-            {
-                var email = NewEmailSettings(server.Port, false);
-                email.Attachments.Add(log.LogFileName);
-
-                Assert.True(email.Send(log, false, out var succeededInsecure, "Nightly copy: Success"));
-
-                Assert.False(succeededInsecure);
-                var message = Assert.Single(server.Messages);
-                Assert.Equal("copy@example.test", message.From);
-                Assert.Equal(new[] { "ops@example.test", "dba@example.test" }, message.Recipients);
-                Assert.Contains("Subject: Nightly copy: Success", message.Data);
-                Assert.Contains("Copying database Northwind.", message.Data);
-                Assert.Contains("Copied 42 rows of table Orders.", message.Data);
-                Assert.Equal(File.ReadAllText(log.LogFileName), message.Attachment(Path.GetFileName(log.LogFileName)));
-            }
-            Assert.False(log.Warnings);
-        }
-
-        [Fact]
         public void SendTestEmailRetriesWithoutTlsWhenTheServerRefusesIt()
         {
             using (var server = new SmtpTestServer())

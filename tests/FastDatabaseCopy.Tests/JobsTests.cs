@@ -63,8 +63,7 @@ namespace FastDatabaseCopy.Tests
         public void LogFilesAndTaskSchedulerOpenTheirStandInsAndAMissingFolderIsSaid()
         {
             var path = Environment.GetEnvironmentVariable("PATH");
-            var stubs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "bin");
-            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(stubs) + Path.PathSeparator + path);
+            Environment.SetEnvironmentVariable("PATH", Repo.Path("stubs", "bin") + Path.PathSeparator + path);
             try
             {
                 using (var form = FormWith())

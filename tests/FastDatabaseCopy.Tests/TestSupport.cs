@@ -40,6 +40,17 @@ namespace FastDatabaseCopy.Tests
         }
     }
 
+    internal static class Repo
+    {
+        /// <summary>
+        /// A path in the repository, from the test's bin/Debug/net48 folder.
+        /// </summary>
+        public static string Path(params string[] parts)
+        {
+            return System.IO.Path.GetFullPath(System.IO.Path.Combine(new[] { AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".." }.Concat(parts).ToArray()));
+        }
+    }
+
     /// <summary>
     /// Reaches Form1's private members, as its own event handlers do.
     /// </summary>
