@@ -135,6 +135,34 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
+        public void CancelStopsBetweenTables()
+        {
+            var target = _source + "C";
+            _sql.Execute("master", "CREATE DATABASE [" + target + "]");
+
+            using (var form = FormFor(new Database { SourceDatabaseName = _source, TargetDatabaseName = target }))
+            using (var cancel = new Timer { Interval = 1 })
+            {
+                Private.Get<Settings>(form, "_settings").Loglevel = Logging.LogLevel.Detail;
+                Private.Call(form, "LoadForm");
+                // Cancel is pressed while the first table is being copied.
+                cancel.Tick += (s, e) =>
+                {
+                    if (!form.txtLog.Text.Contains(string.Format(Properties.Resources.MSG_STARTED, "Copying data for CSCOM"))) return;
+                    cancel.Stop();
+                    Private.Call(form, "btnCancel_Click", null, EventArgs.Empty);
+                };
+                cancel.Start();
+
+                var log = Run(form);
+
+                Assert.Contains(string.Format(Properties.Resources.MSG_CANCELED_BY_USER, Application.ProductName), log);
+            }
+            Assert.Single(Table(target, "CSCOM", "[ORGID]"));
+            Assert.Empty(Table(target, "GLAMF", "[ACCTID]"));
+        }
+
+        [Fact]
         public void ServerSignOnTestSaysWhetherTheLoginIsAccepted()
         {
             using (var form = FormFor())

@@ -71,6 +71,19 @@ namespace FastDatabaseCopy.Tests
                 Assert.True(read.Databases[0].RequireExclusiveAccess);
                 Assert.Equal("ops@example.com", read.Email.To);
             }
+
+            // The next start reopens the last file, and closing after a change offers to save it.
+            using (var form = new Form1())
+            using (var dialogs = new Dialogs(DialogResult.Yes))
+            {
+                Assert.Equal("Nightly", Private.Get<Settings>(form, "_settings").JobName);
+                Private.Call(form, "LoadForm");
+                form.txtTaskName.Text = "Weekly";
+                Private.Call(form, "Form1_FormClosing", form, new FormClosingEventArgs(CloseReason.UserClosing, false));
+
+                Assert.Equal(string.Format(Properties.Resources.MSG_SAVE_XML, Path.Combine(_folder, "saved.xml")), Assert.Single(dialogs.Texts));
+                Assert.Contains("<JOBNAME>Weekly</JOBNAME>", File.ReadAllText(Path.Combine(_folder, "saved.xml")));
+            }
         }
 
         [Fact]

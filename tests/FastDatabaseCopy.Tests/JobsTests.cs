@@ -116,6 +116,46 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
+        public void HelpMenuShowsAndSavesTheLicenseAndChecksForUpdates()
+        {
+            using (var form = FormWith())
+            {
+                var licenseData = (License.LicenseData)Private.Call(form, "ReadLicense");
+                Private.Set(form, "_licenseData", licenseData);
+                var path = Private.Get<string>(form, "LicenseFilePath");
+                var before = File.Exists(path) ? File.ReadAllText(path) : null;
+                try
+                {
+                    // The licensee is typed into the dialog and OK pressed.
+                    using (new Dialogs(DialogResult.OK) { Fill = f => { f.Controls.Find("txtLicensee", true)[0].Text = "Northwind Traders"; ((Button)f.Controls.Find("btnOK", true)[0]).PerformClick(); } })
+                    {
+                        Private.Call(form, "LicenseInformationToolStripMenuItem_Click", null, EventArgs.Empty);
+                    }
+                    Assert.Contains("<LICENSEE>Northwind Traders</LICENSEE>", File.ReadAllText(path));
+                }
+                finally
+                {
+                    if (before == null) File.Delete(path);
+                    else File.WriteAllText(path, before);
+                }
+
+                Properties.Settings.Default["URLUpdateFeed"] = new Uri(Repo.Path("stubs", "updates", "feed.xml")).AbsoluteUri;
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    Private.Call(form, "checkForProductUpdatesToolStripMenuItem_Click", null, EventArgs.Empty);
+                    Assert.Contains("This is the latest build.", Assert.Single(dialogs.Texts));
+                }
+
+                // The user guide is looked for beside the program that runs, here the test host.
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    Private.Call(form, "UserGuideToolStripMenuItem_Click", null, EventArgs.Empty);
+                    Assert.Equal(string.Format(Properties.Resources.ERROR_NOT_EXIST, Path.Combine(Application.StartupPath, Properties.Settings.Default.PathUserGuide)), Assert.Single(dialogs.Texts));
+                }
+            }
+        }
+
+        [Fact]
         public void WindowBoundsAreSavedAndRestored()
         {
             using (var form = FormWith())

@@ -11,13 +11,15 @@ namespace FastDatabaseCopy.Tests
 {
     /// <summary>
     /// Answers the modal dialogs that a job opens, in order (Cancel once the answers run out), and
-    /// keeps their texts.
+    /// keeps their texts: a message box's message, else the dialog's title and controls' texts.
+    /// Fill, when set, is done to each dialog before it is answered.
     /// </summary>
     internal sealed class Dialogs : IDisposable
     {
         private readonly Timer _timer = new Timer { Interval = 100 };
         private readonly Queue<DialogResult> _answers;
         public readonly List<string> Texts = new List<string>();
+        public Action<Form> Fill;
 
         public Dialogs(params DialogResult[] answers)
         {
@@ -27,7 +29,8 @@ namespace FastDatabaseCopy.Tests
                 foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
                     var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
-                    Texts.Add((string)text ?? form.Text);
+                    Texts.Add((string)text ?? form.Text + " " + string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+                    Fill?.Invoke(form);
                     form.DialogResult = _answers.Count > 0 ? _answers.Dequeue() : DialogResult.Cancel;
                 }
             };
