@@ -91,6 +91,7 @@ namespace FastDatabaseCopy.Tests
 
                 var message = Assert.Single(mail.Messages);
                 Assert.Contains("Subject: Nightly Success", message.Data);
+                Assert.Contains(string.Format(Properties.Resources.MSG_SUCCEEDED, "Creating tables"), message.Data);
                 var logFile = Assert.Single(Directory.GetFiles(_folder, "*.log"));
                 Assert.Equal(File.ReadAllText(logFile), message.Attachment(Path.GetFileName(logFile)));
             }
