@@ -32,13 +32,12 @@ namespace FastDatabaseCopy.Tests
             return log;
         }
 
-        private static EmailSettings NewEmailSettings(int port, bool enableSsl)
+        private static EmailSettings NewEmailSettings(int port)
         {
             return new EmailSettings
             {
                 ServerName = "127.0.0.1",
                 ServerPort = port,
-                EnableSsl = enableSsl,
                 Account = string.Empty,
                 ClearPassword = string.Empty,
                 From = "copy@example.test",
@@ -71,7 +70,7 @@ namespace FastDatabaseCopy.Tests
         public void RefusedConnectionFailsWithConnectFailedWarning()
         {
             var log = NewLog();
-            var email = NewEmailSettings(SmtpTestServer.FreePort(), false);
+            var email = NewEmailSettings(SmtpTestServer.FreePort());
             email.Attachments.Add(log.LogFileName);
 
             Assert.False(email.Send(log, false, out var succeededInsecure, "Nightly copy: Success"));

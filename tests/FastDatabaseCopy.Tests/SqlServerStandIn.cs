@@ -28,9 +28,9 @@ namespace FastDatabaseCopy.Tests
             Name = "127.0.0.1," + port;
         }
 
-        public ServerSettings Server(string password = Password)
+        public ServerSettings Server()
         {
-            return new ServerSettings { Name = Name, LoginId = "sa", ClearPassword = password };
+            return new ServerSettings { Name = Name, LoginId = "sa", ClearPassword = Password };
         }
 
         public SqlConnection Open(string database)
