@@ -54,6 +54,7 @@ namespace FastDatabaseCopy.Tests
         [Fact]
         public void SavedSettingsReadBackTheSame()
         {
+            ProgramSettings.Use();
             using (var form = new Form1())
             {
                 form.txtSettingsFile.Text = Path.Combine(_folder, "saved.xml");
@@ -73,6 +74,7 @@ namespace FastDatabaseCopy.Tests
             }
 
             // The next start reopens the last file, and closing after a change offers to save it.
+            Properties.Settings.Default.Reload();
             using (var form = new Form1())
             using (var dialogs = new Dialogs(DialogResult.Yes))
             {

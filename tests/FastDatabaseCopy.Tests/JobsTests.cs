@@ -158,11 +158,13 @@ namespace FastDatabaseCopy.Tests
         [Fact]
         public void WindowBoundsAreSavedAndRestored()
         {
+            ProgramSettings.Use();
             using (var form = FormWith())
             {
                 form.Bounds = new Rectangle(30, 40, 850, 670);
                 Private.Call(form, "SaveFormState");
             }
+            Properties.Settings.Default.Reload();
             using (var form = FormWith())
             {
                 Private.Call(form, "RestoreFormState");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -51,6 +52,27 @@ namespace FastDatabaseCopy.Tests
         public static string Path(params string[] parts)
         {
             return System.IO.Path.GetFullPath(System.IO.Path.Combine(new[] { AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".." }.Concat(parts).ToArray()));
+        }
+    }
+
+    internal static class ProgramSettings
+    {
+        /// <summary>
+        /// Puts the program's own FastDatabaseCopy.exe.config in force for the user settings, with
+        /// their store in the tests' folder. Mono's settings provider takes the configuration
+        /// beside the entry assembly, which here is the test host. Properties.Settings.Default.Reload()
+        /// then reads the values back from the store, as the next start does.
+        /// </summary>
+        public static void Use()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var provider = Properties.Settings.Default.Providers["LocalFileSettingsProvider"];
+            var store = provider.GetType().GetField("impl", flags).GetValue(provider);
+            store.GetType().GetMethod("CreateExeMap", flags).Invoke(store, null);
+            var map = (ExeConfigurationFileMap)store.GetType().GetField("exeMapCurrent", flags).GetValue(store);
+            map.ExeConfigFilename = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FastDatabaseCopy.exe.config");
+            map.LocalUserConfigFilename = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "user.config");
+            map.RoamingUserConfigFilename = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "roaming.config");
         }
     }
 
