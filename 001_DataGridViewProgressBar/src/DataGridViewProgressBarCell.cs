@@ -21,7 +21,7 @@ namespace DataGridViewProgressBar
         /// </summary>
         public DataGridViewProgressBarCell()
         {
-            // The cell expects an int, because Paint unboxes the value directly as int.
+            // The cell expects an int; Paint converts any other number to one.
             this.ValueType = typeof(int);
         }
 
@@ -55,9 +55,9 @@ namespace DataGridViewProgressBar
 
             PointF valuePoint = new PointF(0.0f , 0.0f);
 
-            // A null value paints as an empty bar. Any non-null value must be a boxed int for the
-            // cast to work.
-            int progressValue = value != null ? (int)value : 0;
+            // A null or database null value paints as an empty bar. Any other value is converted
+            // to int.
+            int progressValue = value != null && value != DBNull.Value ? Convert.ToInt32(value) : 0;
 
             // Base painting runs first so the bar and text drawn below end up on top. Content
             // background is left out because the grey track replaces it.

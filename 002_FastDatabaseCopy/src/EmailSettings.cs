@@ -248,8 +248,9 @@ namespace FastDatabaseCopy
                     if (mailman.SendEmail(email))
                         return true;
 
-                    // A test email that failed over TLS/SSL is retried without encryption.
-                    if (bTestEmail && (mailman.StartTLS || mailman.SmtpSsl))
+                    // A test email that failed over TLS/SSL is retried without encryption, but only
+                    // when no account name and password would be sent in cleartext.
+                    if (bTestEmail && (mailman.StartTLS || mailman.SmtpSsl) && string.IsNullOrEmpty(mailman.SmtpUsername))
                     {
                         mailman.AutoFix = false;
                         mailman.StartTLS = false;

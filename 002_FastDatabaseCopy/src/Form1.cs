@@ -358,7 +358,7 @@ namespace FastDatabaseCopy
                 lockedTarget = LockDatabase(connTarget);
                 if (database.RequireExclusiveAccess && !lockedTarget)
                 {
-                    LogBoth("Cannot copy the database. The target database " + connTarget.Database + " is in use.");
+                    LogBoth("Cannot copy the database. The target database " + connTarget.Database + " is in use.", EventLogEntryType.Error);
                     return;
                 }
 
@@ -510,7 +510,7 @@ namespace FastDatabaseCopy
                 var stopwatch = new Stopwatch();
                 stopwatch.Start();
 
-                string s = "Copying database " + _settings.SourceServer.Name + ":" + connSource.Database + " to " + _settings.TargetServer.Name + ":" + connTarget.Database;
+                string s = "Copying database " + _settings.SourceServer.Name + ":" + connSource.Database + " to " + (_settings.TargetServerSameAsSource ? _settings.SourceServer : _settings.TargetServer).Name + ":" + connTarget.Database;
                 LogBoth(String.Format(Properties.Resources.MSG_STARTED, s));
                 _log.Nesting++;
 
@@ -589,9 +589,9 @@ namespace FastDatabaseCopy
                     }
 
                     // percentComplete is one step above the last value logged. The closing line is
-                    // written only when that is 90 or less, e.g. 50 after 4 tables, or 10 when
-                    // there were no tables.
-                    if ((_settings.Loglevel == Logging.LogLevel.Summary) && (percentComplete <= 90)) LogBoth("100% complete.");
+                    // written only when that is 100 or less, i.e. 100% was not logged yet, e.g. 50
+                    // after 4 tables, 100 after 9, or 10 when there were no tables.
+                    if ((_settings.Loglevel == Logging.LogLevel.Summary) && (percentComplete <= 100)) LogBoth("100% complete.");
                     _log.Nesting--;
                     LogBoth(String.Format(Properties.Resources.MSG_SUCCEEDED, "Copying data"));
                 }
@@ -914,7 +914,15 @@ namespace FastDatabaseCopy
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            UnloadForm();
+            try
+            {
+                UnloadForm();
+            }
+            catch (Exception ex)
+            {
+                Logging.DisplayException("btnSave_Click", ex);
+                return;
+            }
 
             SaveFileDialog1.FileName = txtSettingsFile.Text;
             SaveFileDialog1.Filter = Properties.Resources.XML_FILE_FILTER;
@@ -1096,7 +1104,17 @@ namespace FastDatabaseCopy
                 return;
             }
 
-            UnloadForm();
+            // A box that doesn't hold a number is said, and the form stays open to mend it.
+            try
+            {
+                UnloadForm();
+            }
+            catch (Exception ex)
+            {
+                Logging.DisplayException("Form1_FormClosing", ex);
+                e.Cancel = true;
+                return;
+            }
 
             // The user is prompted only when Settings reports a change. Answering Cancel keeps the
             // form open.
@@ -1738,7 +1756,7 @@ namespace FastDatabaseCopy
 
                 for (int c = 0; c < dg.ColumnCount; c++)
                 {
-                    w[c] = dg.Columns[c].HeaderText.Length;
+                    w[c] = s[c].Length;
                 }
 
                 foreach (DataGridViewRow gridRow in dg.Rows)
@@ -2169,7 +2187,7 @@ namespace FastDatabaseCopy
 
             if (string.IsNullOrEmpty(txtTaskName.Text))
             {
-                Logging.DisplayError("In order to create a Scheduled Task the '" + txtTaskName.Text + "' cannot be blank.");
+                Logging.DisplayError("In order to create a Scheduled Task the '" + lblTaskName.Text + "' cannot be blank.");
                 return;
             }
 

@@ -186,7 +186,7 @@ namespace FastDatabaseCopy
                 }
 
                 TextBox.Text = string.Empty;
-                line = original;
+                line = original.Length > maxLength ? original.Substring(0, maxLength) : original;
             }
             TextBox.AppendText(line);
             TextBox.Refresh();
@@ -302,8 +302,10 @@ namespace FastDatabaseCopy
                 {
                     if (!EventLog.SourceExists(Application.ProductName))
                         EventLog.CreateEventSource(Application.ProductName, "Application");
-                    EventLog log = new EventLog { Source = Application.ProductName };
-                    log.WriteEntry(sEntry, entryType);
+                    using (EventLog log = new EventLog { Source = Application.ProductName })
+                    {
+                        log.WriteEntry(sEntry, entryType);
+                    }
                 }
                 catch
                 {  // eat the Exception - there's really nothing we can do to report this error.

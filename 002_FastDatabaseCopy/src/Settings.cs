@@ -22,7 +22,6 @@ namespace FastDatabaseCopy
             Email = new EmailSettings();
             Delay = Properties.Settings.Default.DEFAULT_DELAY;
             MaximumDelay = Properties.Settings.Default.DEFAULT_MAXIMUM_DELAY;
-            MaximumDelay = 0;
             TransactionSize = 0;
             Loglevel = Logging.LogLevel.Summary;
             TargetServerSameAsSource = true;
@@ -148,7 +147,8 @@ namespace FastDatabaseCopy
                 }
                 else if (_databases != null && value != null)
                 {
-                    SetChanged(value.Except(_databases, new Database()).Any());
+                    SetChanged(value.Count != _databases.Count || value.Except(_databases, new Database()).Any() ||
+                               _databases.Except(value, new Database()).Any());
                 }
                 _databases = value;
             }
@@ -296,6 +296,11 @@ namespace FastDatabaseCopy
                     }
                 }
 
+                if ((SourceServer != null && SourceServer.Changed) || (TargetServer != null && TargetServer.Changed))
+                {
+                    return true;
+                }
+
                 return false;
             }
             set
@@ -305,6 +310,14 @@ namespace FastDatabaseCopy
                     if (Email != null)
                     {
                         Email.Changed = false;
+                    }
+                    if (SourceServer != null)
+                    {
+                        SourceServer.Changed = false;
+                    }
+                    if (TargetServer != null)
+                    {
+                        TargetServer.Changed = false;
                     }
                 }
                 _changed = value;

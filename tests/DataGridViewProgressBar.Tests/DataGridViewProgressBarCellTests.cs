@@ -1,3 +1,5 @@
+using System;
+using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -79,6 +81,47 @@ namespace DataGridViewProgressBar.Tests
                     }
 
                     Assert.InRange(rightmostDark, left, left + textWidth);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A bound table's null paints as an empty bar, and a number of another type as its value.
+        /// </summary>
+        [Fact]
+        public void PaintsDatabaseNullAsEmptyAndOtherNumberTypesByValue()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Progress", typeof(long));
+            table.Rows.Add(DBNull.Value);
+            table.Rows.Add(50L);
+
+            using (Form form = new Form())
+            using (DataGridView grid = new DataGridView())
+            {
+                form.ClientSize = new Size(200, 150);
+                grid.Dock = DockStyle.Fill;
+                grid.AllowUserToAddRows = false;
+                grid.AutoGenerateColumns = false;
+                grid.Columns.Add(new DataGridViewProgressBarColumn { Width = 88, DataPropertyName = "Progress" });
+                grid.DataSource = table;
+                form.Controls.Add(grid);
+                form.Show();
+
+                using (Bitmap bitmap = new Bitmap(grid.Width, grid.Height))
+                {
+                    grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+
+                    for (int row = 0; row < 2; row++)
+                    {
+                        Rectangle bounds = grid.GetCellDisplayRectangle(0, row, false);
+                        int green = 0;
+                        for (int x = bounds.X; x < bounds.Right; x++)
+                        {
+                            green += bitmap.GetPixel(x, bounds.Y + 4).ToArgb() == Color.LimeGreen.ToArgb() ? 1 : 0;
+                        }
+                        Assert.Equal(row * 40, green);
+                    }
                 }
             }
         }

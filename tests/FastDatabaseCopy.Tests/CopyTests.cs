@@ -120,17 +120,22 @@ namespace FastDatabaseCopy.Tests
         }
 
         [Fact]
-        public void ExclusiveAccessRefusesASourceInUse()
+        public void ExclusiveAccessRefusesASourceOrTargetInUseAndTheRunFails()
         {
             var target = _source + "X";
             _sql.Execute("master", "CREATE DATABASE [" + target + "]");
             _sql.Execute(target, "CREATE TABLE [KEEP] ([X] INT NOT NULL)");
+            var failed = string.Format(Properties.Resources.MSG_FAILED, Application.ProductName);
 
-            using (_sql.Open(_source))
-            using (var form = FormFor(new Database { SourceDatabaseName = _source, TargetDatabaseName = target, RequireExclusiveAccess = true }))
+            foreach (var inUse in new[] { _source, target })
             {
-                var log = Run(form);
-                Assert.Contains("Cannot copy the database. The source database " + _source + " is in use.", log);
+                using (_sql.Open(inUse))
+                using (var form = FormFor(new Database { SourceDatabaseName = _source, TargetDatabaseName = target, RequireExclusiveAccess = true }))
+                {
+                    var log = Run(form);
+                    Assert.Contains("Cannot copy the database. The " + (inUse == target ? "target" : "source") + " database " + inUse + " is in use.", log);
+                    Assert.Contains(failed, log);
+                }
             }
             Assert.Equal(new[] { "KEEP" }, _sql.Rows(target, "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES"));
         }

@@ -63,6 +63,15 @@ namespace FastDatabaseCopy.Tests
                 Assert.Equal(1, server.StartTlsRefusals);
                 Assert.Contains("This is a test email from", Assert.Single(server.Messages).Data);
                 Assert.Contains("succeeded with '" + form.chkEnableSSL.Text + "' unchecked", Assert.Single(dialogs.Texts));
+
+                // With an account name, no retry sends the login without encryption.
+                Private.Get<System.Windows.Forms.TextBox>(form, "txtSMTPAccountName").Text = "copier";
+                Private.Get<System.Windows.Forms.TextBox>(form, "txtSMTPPassword").Text = "s3cret";
+                Private.Call(form, "btnMailTest_Click", null, EventArgs.Empty);
+
+                Assert.Equal(2, server.StartTlsRefusals);
+                Assert.Single(server.Messages);
+                Assert.StartsWith(form.btnMailTest.Text + " failed.", dialogs.Texts[1]);
             }
         }
 

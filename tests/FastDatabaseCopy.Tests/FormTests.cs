@@ -85,6 +85,13 @@ namespace FastDatabaseCopy.Tests
 
                 Assert.Equal(string.Format(Properties.Resources.MSG_SAVE_XML, Path.Combine(_folder, "saved.xml")), Assert.Single(dialogs.Texts));
                 Assert.Contains("<JOBNAME>Weekly</JOBNAME>", File.ReadAllText(Path.Combine(_folder, "saved.xml")));
+
+                // A blank number box is said, and the window stays open to mend it.
+                form.txtDelay.Text = string.Empty;
+                var closing = new FormClosingEventArgs(CloseReason.UserClosing, false);
+                Private.Call(form, "Form1_FormClosing", form, closing);
+                Assert.True(closing.Cancel);
+                Assert.Equal(2, dialogs.Texts.Count);
             }
         }
 

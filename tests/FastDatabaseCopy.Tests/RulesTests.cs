@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace FastDatabaseCopy.Tests
@@ -31,6 +34,27 @@ namespace FastDatabaseCopy.Tests
             Assert.Contains(Properties.Resources.STATUS_WARNING + ": note", log.LogScreenContents);
             log.Append("broken", EventLogEntryType.Error);
             Assert.Equal(Logging.ExitCodes.Fail, log.ExitCode);
+        }
+
+        [Fact]
+        public void LogTabDropsTheOldestLinesAndCutsALineLongerThanTheBox()
+        {
+            string text = null;
+            var screen = new Thread(() =>
+            {
+                using (var box = new TextBox { MaxLength = 20 })
+                {
+                    var log = new Logging { TextBox = box };
+                    log.Screen("first");
+                    log.Screen("second");
+                    log.Screen("a line longer than the box");
+                    text = box.Text;
+                }
+            }) { IsBackground = true };
+            screen.Start();
+
+            Assert.True(screen.Join(10000), "Screen did not return");
+            Assert.Equal("a line longer than t", text);
         }
 
         [Fact]
@@ -71,6 +95,14 @@ namespace FastDatabaseCopy.Tests
 
             settings.Databases = new[] { new Database { SourceDatabaseName = "SAMLTD", Enabled = false } }.ToList();
             Assert.True(settings.Changed);
+            settings.Changed = false;
+            settings.Databases = new List<Database>();
+            Assert.True(settings.Changed);
+            settings.Changed = false;
+            settings.TargetServer.Name = "TGTSRV";
+            Assert.True(settings.Changed);
+            settings.Changed = false;
+            Assert.False(settings.TargetServer.Changed);
 
             var database = new Database { DatabaseID = " samltd " };
             Assert.Equal("SAMLTD", database.DatabaseID);
