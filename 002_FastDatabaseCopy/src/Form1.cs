@@ -2568,12 +2568,12 @@ namespace FastDatabaseCopy
         internal TextBox txtTaskName;
         internal Label lblTaskName;
         private FolderBrowserDialog folderBrowserDialog1;
-        internal Label lblFtpDelay1;
-        internal Label lblFtpRetries1;
+        internal Label lblDelayRange;
+        internal Label lblMaxDelayRange;
         internal TextBox txtDelay;
         internal TextBox txtMaxDelay;
-        internal Label lblFtpDelay;
-        internal Label lblFtpRetries;
+        internal Label lblDelay;
+        internal Label lblMaxDelay;
         private GroupBox groupSourceDatabaseServerSettings;
         internal Button btnSourceServerSignOnTest;
         private Button btnLogFiles;
@@ -2675,12 +2675,12 @@ namespace FastDatabaseCopy
             companyName = new DataGridViewTextBoxColumn();
             enabled = new DataGridViewCheckBoxColumn();
             Tabemail = new TabPage();
-            lblFtpDelay1 = new Label();
-            lblFtpRetries1 = new Label();
+            lblDelayRange = new Label();
+            lblMaxDelayRange = new Label();
             txtDelay = new TextBox();
             txtMaxDelay = new TextBox();
-            lblFtpDelay = new Label();
-            lblFtpRetries = new Label();
+            lblDelay = new Label();
+            lblMaxDelay = new Label();
             chkSendMailTo = new CheckBox();
             gpbEmail = new GroupBox();
             txtMailSubject = new TextBox();
@@ -3262,12 +3262,12 @@ namespace FastDatabaseCopy
             enabled.Width = 50;
 
             // Tabemail
-            Tabemail.Controls.Add(lblFtpDelay1);
-            Tabemail.Controls.Add(lblFtpRetries1);
+            Tabemail.Controls.Add(lblDelayRange);
+            Tabemail.Controls.Add(lblMaxDelayRange);
             Tabemail.Controls.Add(txtDelay);
             Tabemail.Controls.Add(txtMaxDelay);
-            Tabemail.Controls.Add(lblFtpDelay);
-            Tabemail.Controls.Add(lblFtpRetries);
+            Tabemail.Controls.Add(lblDelay);
+            Tabemail.Controls.Add(lblMaxDelay);
             Tabemail.Controls.Add(chkSendMailTo);
             Tabemail.Controls.Add(gpbEmail);
             Tabemail.Location = new Point(4, 22);
@@ -3278,23 +3278,23 @@ namespace FastDatabaseCopy
             Tabemail.Text = "Email Notification";
             Tabemail.UseVisualStyleBackColor = true;
 
-            // lblFtpDelay1
-            lblFtpDelay1.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            lblFtpDelay1.AutoSize = true;
-            lblFtpDelay1.Location = new Point(266, 515);
-            lblFtpDelay1.Name = "lblFtpDelay1";
-            lblFtpDelay1.Size = new Size(80, 13);
-            lblFtpDelay1.TabIndex = 7;
-            lblFtpDelay1.Text = "(0 - 99 Minutes)";
+            // lblDelayRange
+            lblDelayRange.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            lblDelayRange.AutoSize = true;
+            lblDelayRange.Location = new Point(266, 515);
+            lblDelayRange.Name = "lblDelayRange";
+            lblDelayRange.Size = new Size(80, 13);
+            lblDelayRange.TabIndex = 7;
+            lblDelayRange.Text = "(0 - 99 Minutes)";
 
-            // lblFtpRetries1
-            lblFtpRetries1.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            lblFtpRetries1.AutoSize = true;
-            lblFtpRetries1.Location = new Point(266, 483);
-            lblFtpRetries1.Name = "lblFtpRetries1";
-            lblFtpRetries1.Size = new Size(86, 13);
-            lblFtpRetries1.TabIndex = 4;
-            lblFtpRetries1.Text = "(0 - 999 Minutes)";
+            // lblMaxDelayRange
+            lblMaxDelayRange.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            lblMaxDelayRange.AutoSize = true;
+            lblMaxDelayRange.Location = new Point(266, 483);
+            lblMaxDelayRange.Name = "lblMaxDelayRange";
+            lblMaxDelayRange.Size = new Size(86, 13);
+            lblMaxDelayRange.TabIndex = 4;
+            lblMaxDelayRange.Text = "(0 - 999 Minutes)";
 
             // txtDelay
             txtDelay.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
@@ -3303,8 +3303,8 @@ namespace FastDatabaseCopy
             txtDelay.Name = "txtDelay";
             txtDelay.Size = new Size(55, 20);
             txtDelay.TabIndex = 6;
-            txtDelay.KeyDown += new KeyEventHandler(txtMaxDelay_KeyDown);
-            txtDelay.KeyPress += new KeyPressEventHandler(txtMaxDelay_KeyPress);
+            txtDelay.KeyDown += new KeyEventHandler(txtDelay_KeyDown);
+            txtDelay.KeyPress += new KeyPressEventHandler(txtDelay_KeyPress);
 
             // txtMaxDelay
             txtMaxDelay.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
@@ -3313,28 +3313,28 @@ namespace FastDatabaseCopy
             txtMaxDelay.Name = "txtMaxDelay";
             txtMaxDelay.Size = new Size(55, 20);
             txtMaxDelay.TabIndex = 3;
-            txtMaxDelay.KeyDown += new KeyEventHandler(txtDelay_KeyDown);
-            txtMaxDelay.KeyPress += new KeyPressEventHandler(txtDelay_KeyPress);
+            txtMaxDelay.KeyDown += new KeyEventHandler(txtMaxDelay_KeyDown);
+            txtMaxDelay.KeyPress += new KeyPressEventHandler(txtMaxDelay_KeyPress);
 
-            // lblFtpDelay
-            lblFtpDelay.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            lblFtpDelay.AutoSize = true;
-            lblFtpDelay.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            lblFtpDelay.Location = new Point(1, 516);
-            lblFtpDelay.Name = "lblFtpDelay";
-            lblFtpDelay.Size = new Size(189, 16);
-            lblFtpDelay.TabIndex = 5;
-            lblFtpDelay.Text = "Delay Between Retry Attempts";
+            // lblDelay
+            lblDelay.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            lblDelay.AutoSize = true;
+            lblDelay.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            lblDelay.Location = new Point(1, 516);
+            lblDelay.Name = "lblDelay";
+            lblDelay.Size = new Size(189, 16);
+            lblDelay.TabIndex = 5;
+            lblDelay.Text = "Delay Between Retry Attempts";
 
-            // lblFtpRetries
-            lblFtpRetries.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            lblFtpRetries.AutoSize = true;
-            lblFtpRetries.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
-            lblFtpRetries.Location = new Point(1, 483);
-            lblFtpRetries.Name = "lblFtpRetries";
-            lblFtpRetries.Size = new Size(138, 16);
-            lblFtpRetries.TabIndex = 2;
-            lblFtpRetries.Text = "Maximum Delay Time";
+            // lblMaxDelay
+            lblMaxDelay.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            lblMaxDelay.AutoSize = true;
+            lblMaxDelay.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
+            lblMaxDelay.Location = new Point(1, 483);
+            lblMaxDelay.Name = "lblMaxDelay";
+            lblMaxDelay.Size = new Size(138, 16);
+            lblMaxDelay.TabIndex = 2;
+            lblMaxDelay.Text = "Maximum Delay Time";
 
             // chkSendMailTo
             chkSendMailTo.AutoSize = true;
