@@ -96,7 +96,7 @@ namespace FastDatabaseCopy
                 // on first run.
                 if ((s.Width == 0) || (s.Height == 0) || string.IsNullOrWhiteSpace(ws)) return;
 
-                var fws = (FormWindowState)(ws.Equals(FormWindowState.Maximized.ToString()) ? FormWindowState.Maximized : FormWindowState.Normal);
+                var fws = ws.Equals(FormWindowState.Maximized.ToString()) ? FormWindowState.Maximized : FormWindowState.Normal;
 
                 switch (fws)
                 {
@@ -249,7 +249,7 @@ namespace FastDatabaseCopy
                 }
 
                 // A blank separator line goes between databases but not before the first.
-                bool dumpDatabaseSeparatorNeeded = true;
+                bool firstDatabase = true;
                 foreach (var database in _settings.Databases)
                 {
                     if (_log.Canceled) break;
@@ -257,8 +257,8 @@ namespace FastDatabaseCopy
                     // Rows without a target name are passed over silently here.
                     if (database.Enabled && !String.IsNullOrEmpty(database.SourceDatabaseName) && !String.IsNullOrEmpty(database.TargetDatabaseName))
                     {
-                        if (!dumpDatabaseSeparatorNeeded) LogBoth(String.Empty);
-                        dumpDatabaseSeparatorNeeded = false;
+                        if (!firstDatabase) LogBoth(String.Empty);
+                        firstDatabase = false;
 
                         CopyDatabase(database);
                     }
@@ -297,11 +297,11 @@ namespace FastDatabaseCopy
                             _settings.Email.Attachments.Add(_log.LogFileName);
 
                             int retries = 0;
-                            bool cancelled;
+                            bool succeededInsecure;
                             // Retries until Send succeeds or BinaryExponentialBackoff refuses
                             // another attempt. The wait between tries comes from the Delay and
                             // MaximumDelay given to the log.
-                            while (!_settings.Email.Send(_log, false, out cancelled, Subject(_log.ExitCode)))
+                            while (!_settings.Email.Send(_log, false, out succeededInsecure, Subject(_log.ExitCode)))
                             {
                                 retries++;
                                 if (!_log.BinaryExponentialBackoff(retries))
@@ -906,9 +906,9 @@ namespace FastDatabaseCopy
                     Properties.Settings.Default.Save();
                 }
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                Logging.DisplayError(String.Format(Properties.Resources.ERROR_SAVE_SETTINGS, txtSettingsFile.Text, e2.Message));
+                Logging.DisplayError(String.Format(Properties.Resources.ERROR_SAVE_SETTINGS, txtSettingsFile.Text, e.Message));
             }
         }
 
@@ -1325,7 +1325,7 @@ namespace FastDatabaseCopy
                     throw new Exception(String.Format(Properties.Resources.ERROR_CANNOT_BE_BLANK, Properties.Resources.MAIL_SERVER_LABEL));
 
                 if (EmailToYourCompanyDotCom(txtMailTo.Text))
-                    throw new Exception("emailto@yourcompany.com is not a valid email address.");
+                    throw new Exception(YOUR_COMPANY_EMAIL + " is not a valid email address.");
 
                 EmailSettings emailSettings = new EmailSettings
                     {
@@ -1339,12 +1339,12 @@ namespace FastDatabaseCopy
                         Body = String.Format(Properties.Resources.TEST_EMAIL_BODY, Application.ProductName)
                     };
 
-                bool cancelled;
-                if (emailSettings.Send(log, true, out cancelled, Application.ProductName))
+                bool succeededInsecure;
+                if (emailSettings.Send(log, true, out succeededInsecure, Application.ProductName))
                 {
-                    // A cancelled result means the test only went through with SSL unchecked, and
+                    // succeededInsecure means the test only went through with SSL unchecked, and
                     // the message tells the user so.
-                    string msg = !cancelled ? String.Format(Properties.Resources.MSG_SUCCEEDED, btnMailTest.Text) :
+                    string msg = !succeededInsecure ? String.Format(Properties.Resources.MSG_SUCCEEDED, btnMailTest.Text) :
                                  String.Format("{0} failed with '{1}' checked. However, {0} succeeded with '{1}' unchecked. {2} {3} does not support '{1}' so it should be unchecked.", btnMailTest.Text, chkEnableSSL.Text, lblSmtpServer.Text, txtSmtpServer.Text);
 
                     log.Screen(msg);
@@ -2219,29 +2219,29 @@ namespace FastDatabaseCopy
                 }
 
 
-                var task2 = Microsoft.Win32.TaskScheduler.TaskService.Instance.NewTask();
+                var newTask = Microsoft.Win32.TaskScheduler.TaskService.Instance.NewTask();
 
                 // General
-                task2.RegistrationInfo.Description = Application.ProductName;
-                task2.RegistrationInfo.Author = Environment.UserDomainName + "/" + Environment.UserName;
+                newTask.RegistrationInfo.Description = Application.ProductName;
+                newTask.RegistrationInfo.Author = Environment.UserDomainName + "/" + Environment.UserName;
 
                 // Settings
-                task2.Settings.Enabled = true;
-                task2.Settings.Hidden = false;
+                newTask.Settings.Enabled = true;
+                newTask.Settings.Hidden = false;
                 // Runs longer than 23 hours are stopped, and a start while one is still running is
                 // ignored.
-                task2.Settings.ExecutionTimeLimit = new TimeSpan(23, 00, 00);
-                task2.Settings.MultipleInstances = Microsoft.Win32.TaskScheduler.TaskInstancesPolicy.IgnoreNew;
-                task2.Settings.DisallowStartIfOnBatteries = true;
-                task2.Settings.AllowHardTerminate = true;
-                task2.Settings.StartWhenAvailable = false;
-                task2.Settings.RunOnlyIfNetworkAvailable = false;
-                task2.Settings.AllowDemandStart = true;
-                task2.Settings.RunOnlyIfIdle = false;
-                task2.Settings.WakeToRun = true;
-                task2.Settings.Priority = ProcessPriorityClass.High;
-                task2.Settings.IdleSettings.StopOnIdleEnd = true;
-                task2.Settings.IdleSettings.RestartOnIdle = false;
+                newTask.Settings.ExecutionTimeLimit = new TimeSpan(23, 00, 00);
+                newTask.Settings.MultipleInstances = Microsoft.Win32.TaskScheduler.TaskInstancesPolicy.IgnoreNew;
+                newTask.Settings.DisallowStartIfOnBatteries = true;
+                newTask.Settings.AllowHardTerminate = true;
+                newTask.Settings.StartWhenAvailable = false;
+                newTask.Settings.RunOnlyIfNetworkAvailable = false;
+                newTask.Settings.AllowDemandStart = true;
+                newTask.Settings.RunOnlyIfIdle = false;
+                newTask.Settings.WakeToRun = true;
+                newTask.Settings.Priority = ProcessPriorityClass.High;
+                newTask.Settings.IdleSettings.StopOnIdleEnd = true;
+                newTask.Settings.IdleSettings.RestartOnIdle = false;
 
                 // Triggers
                 var trigWeekly = new Microsoft.Win32.TaskScheduler.WeeklyTrigger(Microsoft.Win32.TaskScheduler.DaysOfTheWeek.Sunday, 1)
@@ -2253,13 +2253,13 @@ namespace FastDatabaseCopy
                     };
                 // With every day selected and a one-week interval, the trigger fires daily at
                 // 22:00 starting today.
-                task2.Triggers.Add(trigWeekly);
+                newTask.Triggers.Add(trigWeekly);
 
                 // Action
-                task2.Actions.Add("\"" + Application.ExecutablePath + "\"", "\"" + txtSettingsFile.Text + "\"", null);
+                newTask.Actions.Add("\"" + Application.ExecutablePath + "\"", "\"" + txtSettingsFile.Text + "\"", null);
 
                 // Register task
-                taskFolder.RegisterTaskDefinition(txtTaskName.Text, task2);
+                taskFolder.RegisterTaskDefinition(txtTaskName.Text, newTask);
 
                 // Give the user a chance to complete the Task information using the Task Scheduler
                 if (MessageBox.Show("Scheduled Task '" + txtTaskName.Text + "' has been created. You must use Task Scheduler to provide credentials and to complete configuration information. Do you want to start the Task Scheduler now?", Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
